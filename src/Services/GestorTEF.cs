@@ -197,6 +197,8 @@ namespace ValnoNex.Services
             Global.NumeroDocumentoCancelado = string.Empty;
             Global.DataDocumentoCancelado = string.Empty;
             Global.TemComunicacaoSitef = true;
+            Global.TransacaoDeCancelamento = false;
+            Global.TransacaoDeReimpressao = false;
         }
         /// <summary>
         /// Maps the request type to the library's function code. Unlisted types fall back to 0
@@ -409,6 +411,7 @@ namespace ValnoNex.Services
                 Global.TransacaoDeCancelamento = false;
                 Global.TransacaoDeReimpressao = false;
                 Transacao.PDV = _configuracao.Pdv;
+                Transacao.InformacoesAdicionais = Global.InformacoesAdicionais;
             }
         }
         public void VerificarPendencias()
