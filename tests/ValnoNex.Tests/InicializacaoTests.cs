@@ -1,10 +1,5 @@
 using System;
-using System.Diagnostics;
-using System.IO;
-using System.Net.WebSockets;
-using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using ValnoNex.Forms;
 using ValnoNex.Services;
@@ -15,14 +10,14 @@ namespace ValnoNex.Tests
     public class InicializacaoTests
     {
         [Fact]
-        public async Task ProgramaIniciadoRespondeMensagemMalformadaComErro()
+        public void ProgramaIniciadoRespondeMensagemMalformadaComErro()
         {
             using (var programa = ProgramaEmExecucao.Iniciar())
-            using (var cliente = await programa.Conectar())
+            using (var cliente = programa.Conectar())
             {
-                await cliente.Enviar("{x");
+                cliente.Enviar("{x");
 
-                var resposta = await cliente.Receber();
+                var resposta = cliente.Receber();
 
                 Assert.StartsWith("{\"Status\":\"erro\",\"Erro\":\"Erro inesperado: ", resposta);
             }
@@ -59,81 +54,5 @@ namespace ValnoNex.Tests
             janela.Invoke(new Action(Application.ExitThread));
             Assert.Equal("linha de outra thread" + Environment.NewLine, texto);
         }
-    }
-
-    /// <summary>
-    /// O ValnoNex.exe compilado, iniciado pelo Mono como o usuário o inicia, escutando em
-    /// ws://127.0.0.1:8282.
-    /// </summary>
-    internal sealed class ProgramaEmExecucao : IDisposable
-    {
-        private readonly Process _processo;
-
-        private ProgramaEmExecucao(Process processo)
-        {
-            _processo = processo;
-        }
-
-        public static ProgramaEmExecucao Iniciar()
-        {
-            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ValnoNex.exe");
-            var inicio = new ProcessStartInfo("mono", $"\"{exe}\"") { UseShellExecute = false };
-            return new ProgramaEmExecucao(Process.Start(inicio));
-        }
-
-        public async Task<ClienteSocket> Conectar()
-        {
-            for (var tentativa = 0; ; tentativa++)
-            {
-                var socket = new ClientWebSocket();
-                try
-                {
-                    await socket.ConnectAsync(new Uri("ws://127.0.0.1:8282"), CancellationToken.None);
-                    return new ClienteSocket(socket);
-                }
-                catch (WebSocketException) when (tentativa < 60 && !_processo.HasExited)
-                {
-                    socket.Dispose();
-                    await Task.Delay(500);
-                }
-            }
-        }
-
-        public void Dispose()
-        {
-            _processo.Kill();
-            _processo.WaitForExit();
-        }
-    }
-
-    internal sealed class ClienteSocket : IDisposable
-    {
-        private readonly ClientWebSocket _socket;
-
-        public ClienteSocket(ClientWebSocket socket)
-        {
-            _socket = socket;
-        }
-
-        public Task Enviar(string mensagem) =>
-            _socket.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(mensagem)), WebSocketMessageType.Text, true, CancellationToken.None);
-
-        public async Task<string> Receber()
-        {
-            var buffer = new byte[8192];
-            var texto = new StringBuilder();
-            using (var limite = new CancellationTokenSource(TimeSpan.FromSeconds(30)))
-            {
-                WebSocketReceiveResult resultado;
-                do
-                {
-                    resultado = await _socket.ReceiveAsync(new ArraySegment<byte>(buffer), limite.Token);
-                    texto.Append(Encoding.UTF8.GetString(buffer, 0, resultado.Count));
-                } while (!resultado.EndOfMessage);
-            }
-            return texto.ToString();
-        }
-
-        public void Dispose() => _socket.Dispose();
     }
 }
