@@ -155,8 +155,7 @@ namespace ValnoNex.Aplicacao
         }
 
         /// <summary>
-        /// Builds 23 entries, indices 0 through 22. Reimpressao (index 23) is not written, so this
-        /// array cannot be passed straight back to the constructor, which requires index 23.
+        /// Builds 24 entries, indices 0 through 23, in the layout that the constructor reads back.
         /// </summary>
         public string[] GetArray()
         {
@@ -185,7 +184,8 @@ namespace ValnoNex.Aplicacao
                 Concluida.ToString(),
                 ((byte) StatusTransacao).ToString(),
                 Cancelada.ToString(),
-                CodigoBandeira
+                CodigoBandeira,
+                Reimpressao.ToString()
             };
 
             return resultado.ToArray();
