@@ -54,5 +54,16 @@ namespace ValnoNex.Tests
             janela.Invoke(new Action(Application.ExitThread));
             Assert.Equal("linha de outra thread" + Environment.NewLine, texto);
         }
+
+        [Fact]
+        public void DescreverExceptionListaOTipoEAsPropriedades()
+        {
+            var relatorio = Program.DescreverException(new InvalidOperationException("porta ocupada"));
+
+            Assert.Contains("do tipo InvalidOperationException", relatorio);
+            Assert.Contains("--> TYPE:" + Environment.NewLine + "System.InvalidOperationException", relatorio);
+            Assert.Contains("--> Message" + Environment.NewLine + "porta ocupada", relatorio);
+            Assert.Contains("--> InnerException" + Environment.NewLine + "(null)", relatorio);
+        }
     }
 }
