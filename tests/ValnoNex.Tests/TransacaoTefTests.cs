@@ -23,7 +23,9 @@ namespace ValnoNex.Tests
             {
                 cliente.Enviar("{\"Id\":\"1\",\"Tipo\":1,\"Transacao\":{\"TipoTransacao\":2,\"DataHoraOperacao\":\"2026-12-13T10:20:30\"," +
                                "\"NumeroDocumentoFiscal\":123,\"ValorPagamento\":150.75,\"OperadorTef\":\"OP\"}," + Configuracao + "}");
-                var transacao = Dialogo.Conduzir(cliente.Receber, cliente.Enviar, "3", "1")["Transacao"];
+                // O GestorTEF passa a escutar logo depois de perguntar: o operador responde depois disso.
+                Action<string> responder = resposta => { Thread.Sleep(200); cliente.Enviar(resposta); };
+                var transacao = Dialogo.Conduzir(cliente.Receber, responder, "3", "1")["Transacao"];
 
                 Assert.Equal((int)StatusTransacao.Pendente, (int)transacao["StatusTransacao"]);
                 Assert.Equal((int)TipoCartao.Credito, (int)transacao["TipoCartao"]);
