@@ -42,6 +42,12 @@ static int opcaoAdm;
 static char documentoCancelado[32], dataCancelada[16];
 static Venda *alvo;
 
+/* Sales kept: the newest MAX_VENDAS. */
+static int vendasGuardadas(void)
+{
+    return totalVendas < MAX_VENDAS ? totalVendas : MAX_VENDAS;
+}
+
 static void copiar(char *destino, size_t tamanho, const char *origem)
 {
     snprintf(destino, tamanho, "%s", origem ? origem : "");
@@ -126,7 +132,7 @@ static Venda *procurarParaCancelar(void)
     char data[9];
     /* The date is typed as DDMMAAAA and kept as AAAAMMDD. */
     snprintf(data, sizeof data, "%.4s%.2s%.2s", dataCancelada + 4, dataCancelada + 2, dataCancelada);
-    for (i = (totalVendas < MAX_VENDAS ? totalVendas : MAX_VENDAS) - 1; i >= 0; i--) {
+    for (i = vendasGuardadas() - 1; i >= 0; i--) {
         Venda *v = &vendas[i];
         if (v->nsu == nsu && strcmp(v->data, data) == 0 && v->estado != DESFEITA && v->estado != CANCELADA)
             return v;
@@ -190,7 +196,7 @@ static void emitir(int p, int *comando, int *tipoCampo, int *tamMin, int *tamMax
     case NAO_ENCONTRADA: copiar(buffer, (size_t)tamanho, "Transacao nao encontrada"); break;
     case INSIRA_CARTAO: copiar(buffer, (size_t)tamanho, "Insira ou passe o cartao"); break;
     case PENDENTES:
-        for (i = 0; i < totalVendas && i < MAX_VENDAS; i++)
+        for (i = 0; i < vendasGuardadas(); i++)
             if (vendas[i].estado == PENDENTE)
                 snprintf(buffer + strlen(buffer), (size_t)tamanho - strlen(buffer), "%s%06d",
                          buffer[0] ? ";" : "", vendas[i].nsu);
@@ -291,7 +297,7 @@ int FinalizaFuncaoSiTefInterativo(short confirma, const char *cupom, const char 
                                   const char *hora, const char *parametros)
 {
     int i;
-    for (i = (totalVendas < MAX_VENDAS ? totalVendas : MAX_VENDAS) - 1; i >= 0; i--) {
+    for (i = vendasGuardadas() - 1; i >= 0; i--) {
         Venda *v = &vendas[i];
         if (v->estado == PENDENTE && strcmp(v->cupom, cupom) == 0 && strcmp(v->data, data) == 0) {
             v->estado = confirma == 1 ? CONFIRMADA : DESFEITA;

@@ -17,13 +17,13 @@ namespace Fleck
             _socket = socket;
         }
 
-        public Action OnOpen { get; set; } = () => { };
+        public Action OnOpen { get; set; }
 
-        public Action OnClose { get; set; } = () => { };
+        public Action OnClose { get; set; }
 
-        public Action<string> OnMessage { get; set; } = mensagem => { };
+        public Action<string> OnMessage { get; set; }
 
-        public Action<Exception> OnError { get; set; } = erro => { };
+        public Action<Exception> OnError { get; set; }
 
         /// <summary>
         /// Envia uma mensagem de texto inteira por vez, mesmo quando chamada de várias threads.
