@@ -1015,6 +1015,7 @@ namespace ValnoNex.Services
         {
             // Shared state is cleared before configuring, so that values from a previous request
             // do not leak into this one.
+            Global.ZerarValores();
             ZerarParametros();
             ConfiguraTef();
             // Requests with _servico start a new dialogue. Otherwise _envioTransacao finalises an

@@ -105,13 +105,16 @@ namespace ValnoNex.Tests
         }
 
         [Fact]
-        public void ConsultaDePendentesTrazONsuDaVendaPendente()
+        public void ConsultaDePendentesTrazONsuDaVendaPendenteSemOsDadosDoCartaoDela()
         {
             var nsu = (string)Venda(TipoTransacao.CartaoDebito, 510, "1")["NsuHostAutorizador"];
 
             var consulta = Executar(Comando(TipoTransacao.ConsultaTransacoesPendentes, 511), null)["Transacao"];
 
             Assert.Contains(nsu, ((string)consulta["NsuHostAutorizador"]).Split(';'));
+            // A biblioteca não manda dados de cartão na consulta: nada vem da venda anterior.
+            Assert.Equal((int)TipoCartao.Indefinido, (int)consulta["TipoCartao"]);
+            Assert.True(string.IsNullOrEmpty((string)consulta["CodigoAutorizador"]));
         }
 
         [Fact]
