@@ -16,10 +16,13 @@
 
 enum { PENDENTE, CONFIRMADA, DESFEITA, CANCELADA };
 
-/* Steps in dialogue order; each applies or not to the dialogue under way. */
+/*
+ * Steps in dialogue order; each applies or not to the dialogue under way. DADOS_COLETADOS
+ * (comando 0, tipoCampo 0) says that the data is collected and the server is about to be asked.
+ */
 enum Passo {
-    ABERTURA, VALOR, MENU_PAGAMENTO, PARCELAS, TIPO_PESSOA, DOCUMENTO, DADOS_CHEQUE,
-    MENU_ADM, CANCELAMENTO, DOC_CANCELADO, DATA_CANCELADA, REIMPRESSAO, NAO_ENCONTRADA,
+    VALOR, MENU_PAGAMENTO, PARCELAS, TIPO_PESSOA, DOCUMENTO, DADOS_CHEQUE, MENU_ADM,
+    CANCELAMENTO, DOC_CANCELADO, DATA_CANCELADA, REIMPRESSAO, DADOS_COLETADOS, NAO_ENCONTRADA,
     INSIRA_CARTAO, CONFIRMA_CANCELAMENTO, PENDENTES, TIPO_CARTAO, ADMINISTRADORA, BANDEIRA,
     NSU, AUTORIZACAO, VIA_CLIENTE, VIA_LOJA, FIM
 };
@@ -87,7 +90,7 @@ static int seAplica(int p)
 {
     int venda = ehCartao(atual.funcao), cheque = atual.funcao == 1, adm = atual.funcao == 110;
     switch (p) {
-    case ABERTURA: case FIM: return 1;
+    case DADOS_COLETADOS: case FIM: return 1;
     case VALOR: return venda && atual.centavos == 0;
     case MENU_PAGAMENTO: return atual.funcao == 0;
     case PARCELAS: return atual.funcao == 3;
@@ -167,11 +170,12 @@ static void emitir(int p, int *comando, int *tipoCampo, int *tamMin, int *tamMax
 {
     static const int campos[FIM + 1][4] = {
         /* comando, tipoCampo, tamMin, tamMax */
-        [ABERTURA] = {0, 0}, [VALOR] = {34, 0, 1, 12}, [MENU_PAGAMENTO] = {21, 0, 1, 1},
+        [VALOR] = {34, 0, 1, 12}, [MENU_PAGAMENTO] = {21, 0, 1, 1},
         [PARCELAS] = {30, 505, 1, 2}, [TIPO_PESSOA] = {30, 501, 1, 1}, [DOCUMENTO] = {30, 502, 11, 14},
         [DADOS_CHEQUE] = {31, 0, 1, 64}, [MENU_ADM] = {21, 0, 1, 1}, [CANCELAMENTO] = {0, 40},
         [DOC_CANCELADO] = {30, 516, 1, 12}, [DATA_CANCELADA] = {30, 515, 8, 8}, [REIMPRESSAO] = {0, 57},
-        [NAO_ENCONTRADA] = {1, 0}, [INSIRA_CARTAO] = {3, 0}, [CONFIRMA_CANCELAMENTO] = {23, 0},
+        [DADOS_COLETADOS] = {0, 0}, [NAO_ENCONTRADA] = {1, 0}, [INSIRA_CARTAO] = {3, 0},
+        [CONFIRMA_CANCELAMENTO] = {23, 0},
         [PENDENTES] = {0, 614}, [TIPO_CARTAO] = {0, 100}, [ADMINISTRADORA] = {0, 131},
         [BANDEIRA] = {0, 132}, [NSU] = {0, 134}, [AUTORIZACAO] = {0, 135}, [VIA_CLIENTE] = {0, 121},
         [VIA_LOJA] = {0, 122},
@@ -183,7 +187,7 @@ static void emitir(int p, int *comando, int *tipoCampo, int *tamMin, int *tamMax
     *tipoCampo = campos[p][1];
     *tamMin = campos[p][2];
     *tamMax = campos[p][3];
-    buffer[0] = '\0';
+    memset(buffer, 0, (size_t)tamanho);
     switch (p) {
     case MENU_PAGAMENTO: copiar(buffer, (size_t)tamanho, "1:Debito;2:Credito;"); break;
     case PARCELAS: copiar(buffer, (size_t)tamanho, "Numero de parcelas"); break;

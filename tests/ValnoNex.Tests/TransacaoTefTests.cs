@@ -118,6 +118,14 @@ namespace ValnoNex.Tests
         }
 
         [Fact]
+        public void VendaPeloMenuDePagamentosSemValorGuardaOValorDigitado()
+        {
+            var transacao = Executar(Comando(TipoTransacao.Generico, 513, 0m), null, "45", "1", "1")["Transacao"];
+
+            Assert.Equal(45.0m, (decimal)transacao["ValorInicialTransacao"]);
+        }
+
+        [Fact]
         public void ConfigTxtAoLadoDoExecutavelTrocaOPdv()
         {
             var arquivo = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config.txt");
