@@ -3,6 +3,8 @@ using Newtonsoft.Json;
 using ValnoNex.Aplicacao;
 using ValnoNex.ObjetosDeValor.Enums;
 using System;
+using System.Configuration;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace ValnoNex.Services
@@ -17,7 +19,16 @@ namespace ValnoNex.Services
 
             _server.Start(socket =>
             {
-                socket.OnOpen = () => Log.Write(LogNivel.Informacao, "Conexão Socket Aberta", false);
+                socket.OnOpen = () =>
+                {
+                    if (!OrigemPermitida(socket.ConnectionInfo.Origin))
+                    {
+                        Log.Write(LogNivel.Informacao, $"Conexão Socket recusada: origem {socket.ConnectionInfo.Origin} não permitida", false);
+                        socket.Close();
+                        return;
+                    }
+                    Log.Write(LogNivel.Informacao, "Conexão Socket Aberta", false);
+                };
 
                 socket.OnClose = () => Log.Write(LogNivel.Informacao, "Conexão Socket Fechada", false);
 
@@ -25,6 +36,19 @@ namespace ValnoNex.Services
 
                 socket.OnMessage = message => ProcessarMensagem(socket, message);
             });
+        }
+
+        /// <summary>
+        /// Uma página de navegador sempre manda a sua origem e só conecta quando ela está na
+        /// lista OrigensPermitidas do ValnoNex.exe.config (separada por ';'); um cliente que não
+        /// é página não manda origem e conecta.
+        /// </summary>
+        private static bool OrigemPermitida(string origem)
+        {
+            return string.IsNullOrEmpty(origem)
+                || (ConfigurationManager.AppSettings["OrigensPermitidas"] ?? string.Empty)
+                    .Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
+                    .Any(permitida => string.Equals(permitida.Trim(), origem, StringComparison.OrdinalIgnoreCase));
         }
 
         private static async void ProcessarMensagem(IWebSocketConnection socket, string message)

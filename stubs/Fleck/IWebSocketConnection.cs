@@ -14,6 +14,18 @@ namespace Fleck
 
         Action<Exception> OnError { get; set; }
 
+        IWebSocketConnectionInfo ConnectionInfo { get; }
+
         void Send(string message);
+
+        void Close();
+    }
+
+    public interface IWebSocketConnectionInfo
+    {
+        /// <summary>
+        /// Cabeçalho Origin do handshake: a página do navegador que abriu a conexão, ou null.
+        /// </summary>
+        string Origin { get; }
     }
 }

@@ -4,6 +4,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using vtortola.WebSockets;
+using vtortola.WebSockets.Http;
 
 namespace Fleck
 {
@@ -15,7 +16,10 @@ namespace Fleck
         public WebSocketConnection(WebSocket socket)
         {
             _socket = socket;
+            ConnectionInfo = new WebSocketConnectionInfo { Origin = socket.HttpRequest.Headers[RequestHeader.Origin] };
         }
+
+        public IWebSocketConnectionInfo ConnectionInfo { get; }
 
         public Action OnOpen { get; set; }
 
@@ -45,6 +49,14 @@ namespace Fleck
         }
 
         /// <summary>
+        /// Fecha a conexão; nenhuma mensagem é lida depois disso.
+        /// </summary>
+        public void Close()
+        {
+            _socket.CloseAsync().GetAwaiter().GetResult();
+        }
+
+        /// <summary>
         /// Lê as mensagens de texto em ordem, uma por vez, até a conexão fechar.
         /// </summary>
         internal async Task Executar()
@@ -71,5 +83,10 @@ namespace Fleck
                 OnClose?.Invoke();
             }
         }
+    }
+
+    internal class WebSocketConnectionInfo : IWebSocketConnectionInfo
+    {
+        public string Origin { get; set; }
     }
 }

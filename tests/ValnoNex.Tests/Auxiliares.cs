@@ -32,11 +32,13 @@ namespace ValnoNex.Tests
             return new ProgramaEmExecucao(Process.Start(inicio));
         }
 
-        public ClienteSocket Conectar()
+        public ClienteSocket Conectar(string origem = null)
         {
             for (var tentativa = 0; ; tentativa++)
             {
                 var socket = new ClientWebSocket();
+                if (origem != null)
+                    socket.Options.SetRequestHeader("Origin", origem);
                 try
                 {
                     socket.ConnectAsync(new Uri("ws://127.0.0.1:8282"), CancellationToken.None).GetAwaiter().GetResult();
@@ -107,7 +109,11 @@ namespace ValnoNex.Tests
 
         public Action<Exception> OnError { get; set; }
 
+        public IWebSocketConnectionInfo ConnectionInfo => null;
+
         public void Send(string message) => _enviadas.Add(message);
+
+        public void Close() { }
 
         public string Receber()
         {

@@ -39,6 +39,10 @@ namespace ValnoNex.Tests
                 var confirmacao = Dialogo.Conduzir(cliente.Receber, cliente.Enviar);
 
                 Assert.Equal((int)StatusTransacao.Confirmada, (int)confirmacao["StatusTransacao"]);
+
+                // A conexão de uma página de origem fora de OrigensPermitidas é fechada ao abrir.
+                using (var pagina = programa.Conectar("http://outra-pagina.example"))
+                    Assert.Equal("", pagina.Receber());
             }
         }
 
