@@ -81,7 +81,7 @@ namespace ValnoNex.Tests
         }
 
         [Theory]
-        [InlineData("TLSGWP", "[ParmsClient=1=11222333000181;2=99888777000166][VersaoAutomacaoCielo=TALROTEC10][TipoComunicacaoExterna=TLSGWP;TokenRegistro=T-1]")]
+        [InlineData("TLSGWP", "[ParmsClient=1=11222333000181;2=99888777000166][VersaoAutomacaoCielo=TALROTEC10][TipoComunicacaoExterna=TLSGWP][TokenRegistro=T-1]")]
         [InlineData("LOCAL", "[ParmsClient=1=11222333000181;2=99888777000166][VersaoAutomacaoCielo=TALROTEC10]")]
         public void GerarParametrosNaOrdemComoOGestorTefPreenche(string tipoComunicacao, string esperado)
         {

@@ -72,9 +72,12 @@ namespace ValnoNex.Aplicacao.ParametroAdicional
 
                     if (subPares.Any())
                     {
-                        // se tem nome, coloca o prefixo "<nome>="; caso contrário, só concatena os sub-pares
+                        // se tem nome, coloca o prefixo "<nome>="; caso contrário, cada sub-par entra como um par próprio
                         var combinado = String.Join(";", subPares);
-                        pair = temNome ? $"{nome}={combinado}" : combinado;
+                        if (temNome)
+                            pair = $"{nome}={combinado}";
+                        else
+                            pairs.AddRange(subPares);
                     }
                 }
                 else if (valor is IDictionary dict)
