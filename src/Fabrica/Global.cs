@@ -371,9 +371,9 @@ namespace ValnoNex.Fabrica
 
             try
             {
-                // This reads the same field as NumeroDocumentoCancelado, so both globals end up
-                // holding the cancelled control number.
-                DataDocumentoCancelado = valoresLog.Find(i => i.Indice == IndiceLog.NumeroControleCancelado).Valor;
+                // No record type read here lays out this field, so Find returns null, the
+                // exception is swallowed, and the previous value stays.
+                DataDocumentoCancelado = valoresLog.Find(i => i.Indice == IndiceLog.DataControleCancelado).Valor;
             }
             catch { }
         }

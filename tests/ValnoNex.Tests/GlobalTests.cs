@@ -63,11 +63,13 @@ namespace ValnoNex.Tests
         [Fact]
         public void LogDeCancelamentoLeODocumentoCancelado()
         {
+            Global.DataDocumentoCancelado = "13122026";
             Global.FragmentarLogEstendidoUltimaTransacao(Registro("CNC", (46, "000000015075"), (106, "000123"), (160, "000125")));
 
             Assert.Equal("000125", Global.NSUHostAutorizador);
             Assert.Equal("000123", Global.NumeroDocumentoCancelado);
-            Assert.Equal("000123", Global.DataDocumentoCancelado);
+            // O número do documento não vai para a data.
+            Assert.Equal("13122026", Global.DataDocumentoCancelado);
         }
 
         [Fact]
