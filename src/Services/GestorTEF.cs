@@ -875,11 +875,10 @@ namespace ValnoNex.Services
                                     _navegacao = 1;
                                     break;
                                 case RetornoTelaMensagem.Confirmar:
-                                    // A blank entry counts as 0. decimal.Parse throws on text that
-                                    // is not a number. The value goes out with two decimals, and
-                                    // it replaces the payment amount only when the request came in
-                                    // with 0.
-                                    var valorPagamento = Global.ValorCampoTEF.Trim() == "" ? 0M : decimal.Parse(Global.ValorCampoTEF.Trim());
+                                    // A blank entry, or text that is not a number, counts as 0.
+                                    // The value goes out with two decimals, and it replaces the
+                                    // payment amount only when the request came in with 0.
+                                    decimal.TryParse(Global.ValorCampoTEF.Trim(), out var valorPagamento);
                                     var valor = valorPagamento.ToString("N2");
                                     buffer = ConvertStrToByteArray(valor);
                                     if (_servico.ValorPagamento == 0 && valorPagamento > 0)

@@ -121,10 +121,13 @@ namespace ValnoNex.Tests
             Assert.True(string.IsNullOrEmpty((string)consulta["CodigoAutorizador"]));
         }
 
-        [Fact]
-        public void VendaPeloMenuDePagamentosSemValorGuardaOValorDigitado()
+        [Theory]
+        [InlineData("45", "1", "1")]
+        // Um valor que não é número vale 0: o operador volta do menu e digita o valor.
+        [InlineData("abc", "-1", "45", "1", "1")]
+        public void VendaPeloMenuDePagamentosSemValorGuardaOValorDigitado(params string[] respostas)
         {
-            var transacao = Executar(Comando(TipoTransacao.Generico, 513, 0m), null, "45", "1", "1")["Transacao"];
+            var transacao = Executar(Comando(TipoTransacao.Generico, 513, 0m), null, respostas)["Transacao"];
 
             Assert.Equal(45.0m, (decimal)transacao["ValorInicialTransacao"]);
         }
