@@ -40,13 +40,13 @@ namespace ValnoNex.Windows
                 int windowHeight = 450;
 
                 // Obter dimensões da tela
-                Rectangle screen = System.Windows.Forms.Screen.PrimaryScreen.Bounds;
+                Rectangle screen = new Rectangle(0, 0, (int)SystemParameters.PrimaryScreenWidth, (int)SystemParameters.PrimaryScreenHeight);
 
                 // Calcular posição para ficar acima da taskbar (no canto inferior direito)
                 int posX = screen.Width - windowWidth - 10; // 10px de margem da direita
                 // Example: on a 1920x1080 screen this gives posX = 1920 - 700 - 10 = 1210 and posY
-                // = 1080 - 450 - 30 = 600. The bounds are in pixels while Left and Top are in WPF
-                // units, so they only line up at 100% scaling.
+                // = 1080 - 450 - 30 = 600. The screen size is in WPF units, like Left and Top, so
+                // the window lines up at any display scaling.
                 int posY = screen.Height - windowHeight - 30; // 30px de margem da taskbar
 
                 // Configurar janela
