@@ -96,7 +96,7 @@ namespace ValnoNex
             txt.AppendLine($"Versão da aplicação: \t{Assembly.GetExecutingAssembly().GetName().Version}");
             txt.AppendLine($"Data/Hora que o processo foi inciado: \t{proccess?.StartTime ?? new DateTime()}");
             txt.AppendLine($"Data/Hora do erro: \t{DateTime.Now}");
-            txt.AppendLine($"Tempo desde última inicilização do Windows: {TimeSpan.FromMilliseconds(Environment.TickCount)}");
+            txt.AppendLine($"Tempo desde última inicilização do Windows: {TimeSpan.FromSeconds((double)Stopwatch.GetTimestamp() / Stopwatch.Frequency)}");
             txt.AppendLine($"Localização do executável: \t{proccess?.MainModule?.FileName}");
             txt.AppendLine($"Host: \t{Environment.MachineName}");
             txt.AppendLine($"Domínio: \t{Environment.UserDomainName}");
@@ -154,9 +154,8 @@ namespace ValnoNex
         }
 
         /// <summary>
-        /// Searches for another process with the same name as this one. The path comparison uses
-        /// current.MainModule for both sides, so the result does not depend on the other process's
-        /// own executable path.
+        /// Searches for another process with the same name as this one that runs from this
+        /// executable's path.
         /// </summary>
         public static Process RunningInstance()
         {
@@ -170,7 +169,7 @@ namespace ValnoNex
                 if (process.Id != current.Id)
                 {
                     //Make sure that the process is running from the exe file. 
-                    if (Assembly.GetExecutingAssembly().Location.Replace("/", "\\") == current.MainModule.FileName)
+                    if (Assembly.GetExecutingAssembly().Location.Replace("/", "\\") == process.MainModule.FileName)
                     {
                         //Return the other process instance.
                         return process;

@@ -285,8 +285,9 @@ namespace ValnoNex.Services
 
                     Global.ComunicacaoConfigurada = codigo == 0;
                 }
-                catch (Exception)
+                catch (Exception erro)
                 {
+                    EnviarMensagemParaSocket(erro.Message);
                 }
             }
             else
@@ -321,7 +322,7 @@ namespace ValnoNex.Services
 
             var mensagem = RetornaMensagemIniciaFuncaoSiTefInterativo(iRetornoFuncao);
             EnviarMensagemParaSocket(mensagem);
-            Global.ComunicacaoConfigurada = iRetornoFuncao  == -5;
+            Global.ComunicacaoConfigurada = iRetornoFuncao  != -5;
             return false;
         }
         /// <summary>
@@ -917,7 +918,7 @@ namespace ValnoNex.Services
                     }
                 }
 
-                if (Funcao != 23)
+                if (_comando != 23)
                 {
                     _escPressionada = false;
                 }
