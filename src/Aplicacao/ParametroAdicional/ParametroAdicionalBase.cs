@@ -73,9 +73,8 @@ namespace ValnoNex.Aplicacao.ParametroAdicional
                     if (subPares.Any())
                     {
                         // se tem nome, coloca o prefixo "<nome>="; caso contrário, cada sub-par entra como um par próprio
-                        var combinado = String.Join(";", subPares);
                         if (temNome)
-                            pair = $"{nome}={combinado}";
+                            pair = $"{nome}={String.Join(";", subPares)}";
                         else
                             pairs.AddRange(subPares);
                     }
